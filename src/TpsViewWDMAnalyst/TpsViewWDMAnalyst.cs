@@ -7,7 +7,6 @@ using System.Text;
 using System.Reflection;
 
 using ABB.Robotics;
-using ABB.Robotics.GTPU;
 using ABB.Robotics.Taf.Base;
 using ABB.Robotics.Controllers;
 using ABB.Robotics.Controllers.FileSystemDomain;

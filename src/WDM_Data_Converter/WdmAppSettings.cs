@@ -46,7 +46,7 @@ namespace WDM_Data_Converter
                         WDM_RobotInformation.SeamName = tr.ReadLine();
                         // A missing or non-numeric line, or a value outside the Int16 range,
                         // resets all three fields to the defaults, including names already read.
-                        WDM_RobotInformation.AxisMax = Convert.ToInt16(tr.ReadLine());
+                        WDM_RobotInformation.AxisMax = Int16.Parse(tr.ReadLine());
 					}
 					catch
 					{
