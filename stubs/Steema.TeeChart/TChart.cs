@@ -67,7 +67,7 @@ namespace Steema.TeeChart.Pocket
 {
 	public class TChart : Control
 	{
-		public const int MarginLeft = 60, MarginRight = 10, MarginTop = 10, MarginBottom = 40;
+		private const int MarginLeft = 60, MarginRight = 10, MarginTop = 10, MarginBottom = 40;
 
 		public TChart()
 		{
