@@ -797,23 +797,23 @@ namespace TpsViewWDMAnalyst
 					string selectedTabPageText = tabControl1.TabPages[tabControl1.SelectedIndex].Text;
 			
 					string[] tabDetails = new string[4];
-					// Matched against the tab's text, which comes from the resource file; any text
-					// other than "current", "aux_1" or "aux_2" shows the voltage settings.
+					// Matched against the same resource texts that name the tabs, so any language
+					// works; any other text shows the voltage settings.
 					switch (selectedTabPageText)
 					{
-						case "current":
+						case string text when text == resourceManager.GetString("Current"):
 							tabDetails[0] = wdmSignaturePoints.wdm_settings.current.minor_filter.ToString();
 							tabDetails[1] = wdmSignaturePoints.wdm_settings.current.minor_allow.ToString();
 							tabDetails[2] = wdmSignaturePoints.wdm_settings.current.major_allow.ToString();
 							tabDetails[3] = wdmSignaturePoints.wdm_settings.current.flatness.ToString();
 							break;
-						case "aux_1":
+						case string text when text == resourceManager.GetString("Aux_1"):
 							tabDetails[0] = wdmSignaturePoints.wdm_settings.aux_1.minor_filter.ToString();
 							tabDetails[1] = wdmSignaturePoints.wdm_settings.aux_1.minor_allow.ToString();
 							tabDetails[2] = wdmSignaturePoints.wdm_settings.aux_1.major_allow.ToString();
 							tabDetails[3] = wdmSignaturePoints.wdm_settings.aux_1.flatness.ToString();
 							break;
-						case "aux_2":
+						case string text when text == resourceManager.GetString("Aux_2"):
 							tabDetails[0] = wdmSignaturePoints.wdm_settings.aux_2.minor_filter.ToString();
 							tabDetails[1] = wdmSignaturePoints.wdm_settings.aux_2.minor_allow.ToString();
 							tabDetails[2] = wdmSignaturePoints.wdm_settings.aux_2.major_allow.ToString();
@@ -937,10 +937,13 @@ namespace TpsViewWDMAnalyst
 				try
 				{
 					// Signature and results are uploaded separately so a missing results file does
-					// not stop the signature from being archived.
+					// not stop the signature from being archived; a failed signature upload is shown.
 					controller.FileSystem.PutFile(controller.FileSystem.LocalDirectory + "/WDM/" + (string) gtpuFolderBrowserArchive.Tag, gtpuFolderBrowserArchive.SelectedPath + "/" + (string) gtpuFolderBrowserArchive.Tag);
 				}
-				catch {}
+				catch
+				{
+					TpsMessageBox.Show(this, null, "Error: Archive", MessageBoxIcon.None, MessageBoxButtons.OK);
+				}
 
 				try
 				{

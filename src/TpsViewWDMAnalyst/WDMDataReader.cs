@@ -45,13 +45,14 @@ namespace TpsViewWDMAnalyst
         /// </summary>
         public void ReadSignatureFile(string FullFileName, ref WDM_Data_Converter.WDM_Signature_Points wdmSignaturePoints)
 		{
+			BinaryReader br = null;
 			try
 			{
 				// Cleared first so a failed or empty file leaves an empty list rather than points
 				// from an earlier seam.
 				wdmSignaturePoints.Clear();
 				FileStream fs      = File.OpenRead(FullFileName);
-				BinaryReader br    = new BinaryReader(fs);
+				br                 = new BinaryReader(fs);
 				System.Text.StringBuilder filetype = new System.Text.StringBuilder();
                 char verify;
                 int nbr_of_bytes;
@@ -140,10 +141,15 @@ namespace TpsViewWDMAnalyst
 
 					} while(done);
 				} // End reading
-				br.Close();
 			}
 			catch(Exception )
 			{
+			}
+			finally
+			{
+				// Closed on every path, so a failed read does not keep the file open.
+				if (br != null)
+					br.Close();
 			}
 		}
 
@@ -153,10 +159,11 @@ namespace TpsViewWDMAnalyst
 		/// </summary>
 		public void ReadResultsFile(string FullFileName, ref WDM_Data_Converter.WDM_Signature_Points wdmSignaturePoints)
 		{
+			BinaryReader br = null;
 			try
 			{
 				FileStream fs      = File.OpenRead(FullFileName);
-				BinaryReader br    = new BinaryReader(fs);
+				br                 = new BinaryReader(fs);
 				System.Text.StringBuilder filetype = new System.Text.StringBuilder();
                 char verify;
                 int nbr_of_bytes;
@@ -231,10 +238,15 @@ namespace TpsViewWDMAnalyst
 
 					} while(done);
 				} // End reading
-				br.Close();
 			}
 			catch(Exception )
 			{
+			}
+			finally
+			{
+				// Closed on every path, so a failed read does not keep the file open.
+				if (br != null)
+					br.Close();
 			}
 		}
 

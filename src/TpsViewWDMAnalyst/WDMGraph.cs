@@ -271,11 +271,11 @@ namespace TpsViewWDMAnalyst
 						}
 
                         // With few samples the axis extends one more step past the last point; for
-                        // 2, 4, 7 that gives 7 + 7 - 4 = 10. With one sample, index -1 throws and
-                        // the range stays unchanged. Otherwise the view shows the first AxisMax +
-                        // 1 samples, and dragging scrolls the rest into view.
+                        // 2, 4, 7 that gives 7 + 7 - 4 = 10. With one sample the step is from 0.
+                        // Otherwise the view shows the first AxisMax + 1 samples, and dragging
+                        // scrolls the rest into view.
                         if (wdmSignaturePoints.Count <= appSettings.AxisMax)
-                            chart.Axes.Bottom.SetMinMax(0, distance + distance_array[distance_array.Length - 1] - distance_array[distance_array.Length - 2]);
+                            chart.Axes.Bottom.SetMinMax(0, distance + distance_array[distance_array.Length - 1] - (distance_array.Length > 1 ? distance_array[distance_array.Length - 2] : 0));
                         else
                             chart.Axes.Bottom.SetMinMax(0, distance_array[appSettings.AxisMax]);
 					}
