@@ -987,8 +987,7 @@ namespace TpsViewWDMAnalyst
 				try
 				{
 					int[] idx = new int[1];
-					int twid =  GetWeldingRobotIndex(appSettings.TaskName);
-					idx[0] =  twid;
+					idx[0] = GetWeldingRobotIndex(appSettings.TaskName);
 					enable_state = (Bool) controller.Rapid.GetRapidData("WDM_Enabled").ReadItem(idx);
 					// The RAPID Bool is converted through its text form, "TRUE" or "FALSE", which
 					// Convert.ToBoolean accepts.
@@ -1019,8 +1018,7 @@ namespace TpsViewWDMAnalyst
 				try
 				{
 					int[] idx = new int[1];
-					int twid =  GetWeldingRobotIndex(appSettings.TaskName);
-					idx[0] =  twid;
+					idx[0] = GetWeldingRobotIndex(appSettings.TaskName);
 					enable_state.FillFromBool(state);
 					controller.Rapid.GetRapidData("WDM_Enabled").WriteItem(enable_state, idx);
 				}
