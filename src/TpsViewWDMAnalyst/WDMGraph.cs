@@ -250,7 +250,7 @@ namespace TpsViewWDMAnalyst
 
                             // sample_dist is a step from the previous sample, so distances
                             // accumulate: steps 2, 2, 3 give 2, 4, 7.
-                            distance = distance + System.Convert.ToDouble(wdmSignaturePoints[i].sample_dist);
+                            distance = distance + wdmSignaturePoints[i].sample_dist;
                             distance_array[i] = distance;
                             // Major limits are tested first, so a sample outside both bands shows
                             // red, one outside only the minor band shows orange, and the rest show
